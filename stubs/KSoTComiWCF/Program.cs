@@ -180,11 +180,12 @@ namespace KSoTComiWCF
             string errores = "";
             ErrorCount = 0;
             string[] columnas = delta.Tables[0].Columns.Cast<DataColumn>().Select(c => c.ColumnName).ToArray();
+            string insert = "INSERT INTO " + ProviderName + " (" + string.Join(", ", columnas) + ") VALUES (" + string.Join(", ", columnas.Select((c, i) => "@" + (i + 1))) + ")";
             foreach (DataRow fila in delta.Tables[0].Rows)
             {
                 try
                 {
-                    Ejecutar("INSERT INTO " + ProviderName + " (" + string.Join(", ", columnas) + ") VALUES (" + string.Join(", ", columnas.Select((c, i) => "@" + (i + 1))) + ")", fila.ItemArray);
+                    Ejecutar(insert, fila.ItemArray);
                 }
                 catch (SqliteException ex)
                 {

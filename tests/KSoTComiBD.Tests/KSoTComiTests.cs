@@ -193,8 +193,9 @@ namespace KSoTComiBD.Tests
         {
             com.AsignaEmpresa(new object[] { "EMP2" });
             int fila = com.GenerarRMT(new object[] { "r", "m" });
-            Assert.Contains("<EMPRESA>EMP2</EMPRESA>", (string)com.AS_RowRequest("RMT", fila, 0, ref ownerData));
-            Assert.Contains("<DATOS>r,m</DATOS>", (string)com.AS_RowRequest("RMT", fila, 0, ref ownerData));
+            string xml = (string)com.AS_RowRequest("RMT", fila, 0, ref ownerData);
+            Assert.Contains("<EMPRESA>EMP2</EMPRESA>", xml);
+            Assert.Contains("<DATOS>r,m</DATOS>", xml);
         }
 
         [Fact]
