@@ -306,13 +306,13 @@ namespace KSoTComiBD
             {
                 p_data_out = 0;
                 p_txtError = Cex.Message;
-                return 0;
+                return 1;
             }
             catch (TimeoutException Tex)
             {
                 p_data_out = 0;
                 p_txtError = Tex.Message;
-                return 0;
+                return 1;
             }
             
             catch (Exception Gex)

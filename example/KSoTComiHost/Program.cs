@@ -23,7 +23,7 @@ namespace KSoTComiHost
                     Console.WriteLine(txtError);
                     return;
                 }
-                Console.WriteLine("Login: " + (dataOut is object[] ? string.Join(" ", (object[])dataOut) : dataOut));
+                Console.WriteLine("Login: " + string.Join(" ", (object[])dataOut));
                 if (args.Length > 4)
                 {
                     if (com.EjecutarSQL(new object[] { args[4] }, out dataOut, out txtError) == 1)

@@ -74,6 +74,10 @@ namespace KSoTComiBD.Tests
             string txtError;
             Assert.Equal(1, com.ProgramLogin(new object[] { "ana", "" }, out dataOut, out txtError));
             Assert.Equal("Usuario o clave vacíos", txtError);
+
+            ReiniciarHost();
+            Assert.Equal(1, com.ProgramLogin(new object[] { "ana", "secreto" }, out dataOut, out txtError));
+            Assert.Equal(0, dataOut);
         }
 
         [Fact]
