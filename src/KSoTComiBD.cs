@@ -15,8 +15,8 @@ namespace KSoTComiBD
         object g_data_in;
         object g_data_out;
         string g_Txterror;
-        string g_valueA;
-        string g_valueB;
+        string g_servidor;
+        string g_puerto;
         string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
         public KSoTComi()
@@ -26,7 +26,7 @@ namespace KSoTComiBD
         }
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_servidor, g_puerto);
             int intRespuesta = ProgramLogin(g_data_in, out g_data_out, out g_Txterror);
             if (intRespuesta == 1)
             {
@@ -34,12 +34,12 @@ namespace KSoTComiBD
             }
         }
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string servidor, string puerto)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_servidor = servidor;
+            g_puerto = puerto;
 
-            com = new KactusDiscovery.ServiceWrapper<KSoTComiBD.ServiceReference.IKSoTComiWCF>(valueA, valueB).Channel;
+            com = new KactusDiscovery.ServiceWrapper<KSoTComiBD.ServiceReference.IKSoTComiWCF>(servidor, puerto).Channel;
 
 
         }
@@ -575,7 +575,7 @@ namespace KSoTComiBD
 
     public interface IKSoTComi
     {
-        void Set_Appserver(String valueA, string valueB);
+        void Set_Appserver(String servidor, string puerto);
         int ProgramLogin(Object p_data_in, out Object p_data_out, out String p_txtError);
         int Generic(Object pDataIN, out Object pDataOUT);
         DateTime BuscarFechaServidor();
