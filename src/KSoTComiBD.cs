@@ -62,7 +62,7 @@ namespace KSoTComiBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (CommunicationException Cex)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 object Result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
@@ -75,7 +75,7 @@ namespace KSoTComiBD
                     return Result;
                 }
             }
-            catch (TimeoutException Tex)
+            catch (TimeoutException)
             {
                 InicializaServer();
                 object Result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
@@ -126,14 +126,14 @@ namespace KSoTComiBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (CommunicationException Cex)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 object result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref ParamArray, ref OwnerData);
                 Params = "";
                 return result;
             }
-            catch (TimeoutException Tex)
+            catch (TimeoutException)
             {
                 InicializaServer();
                 object result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref ParamArray, ref OwnerData);
@@ -163,7 +163,7 @@ namespace KSoTComiBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (CommunicationException Cex)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 return com.AS_DataRequest(ProviderName, ParamArray);
@@ -188,7 +188,7 @@ namespace KSoTComiBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (CommunicationException Cex)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 return com.AS_GetProviderNames();
@@ -213,7 +213,7 @@ namespace KSoTComiBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (CommunicationException Cex)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 return com.AS_GetParams(ProviderName, ref OwnerData);
@@ -238,7 +238,7 @@ namespace KSoTComiBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (CommunicationException Cex)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
@@ -521,7 +521,7 @@ namespace KSoTComiBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (CommunicationException Cex)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 object[] objDataIN = (object[])pDataIN;
@@ -531,7 +531,7 @@ namespace KSoTComiBD
                 pDataOUT = objBDOUT;
                 return IntRtdo;
             }
-            catch (TimeoutException Tex)
+            catch (TimeoutException)
             {
                 InicializaServer();
                 object[] objDataIN = (object[])pDataIN;
