@@ -107,7 +107,7 @@ namespace KSoTComiBD
             }
 
             object[] ParamArray;
-            if (Params is Object[] && !(Params is System.DBNull))
+            if (Params is Object[])
             {
                 ParamArray = (Object[])Params;
             }
