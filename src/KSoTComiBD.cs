@@ -448,13 +448,7 @@ namespace KSoTComiBD
             {
 
                 object[] objDataIN = (object[])pDataIN;
-
-                int IntRtdo;
-
-                IntRtdo = com.GenerarRMT(objDataIN);
-                return IntRtdo;
-
-
+                return com.GenerarRMT(objDataIN);
             }
             catch (FaultException ex)
             {
