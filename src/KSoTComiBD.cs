@@ -542,7 +542,7 @@ namespace KSoTComiBD
         }
 
 
-        #region "disponse"
+        #region "dispose"
 
         private void OnChannelFaulted(object sender, EventArgs e)
         {
